@@ -242,7 +242,11 @@ namespace ccrpTimers6 {
         /// of its own here.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void Timer([In()] int Milliseconds);
+        extern void _ICcrpTimerNotify.Timer([In()] int Milliseconds);
+
+        public virtual extern event __ccrpCountdown_TickEventHandler Tick;
+
+        public virtual extern event __ccrpCountdown_TimerEventHandler Timer;
     }
 
     /// <summary>
@@ -277,6 +281,73 @@ namespace ccrpTimers6 {
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(1610809352)]
         public virtual extern void About();
+
+        public virtual extern event __ccrpTimer_TimerEventHandler Timer;
+    }
+
+    [ComImport()]
+    [Guid("42F15931-830C-11D2-BBDE-0055003B26DE")]
+    [CoClass(typeof(ccrpCountdownClass))]
+    public interface ccrpCountdown : _ccrpCountdown, __ccrpCountdown_Event
+    {
+    }
+
+    [ComImport()]
+    [Guid("42F15921-830C-11D2-BBDE-0055003B26DE")]
+    [CoClass(typeof(ccrpStopWatchClass))]
+    public interface ccrpStopWatch : _ccrpStopWatch
+    {
+    }
+
+    [ComImport()]
+    [Guid("42F15927-830C-11D2-BBDE-0055003B26DE")]
+    [CoClass(typeof(ccrpTimerClass))]
+    public interface ccrpTimer : _ccrpTimer, __ccrpTimer_Event
+    {
+    }
+
+    [ComImport()]
+    [Guid("42F1592D-830C-11D2-BBDE-0055003B26DE")]
+    [CoClass(typeof(ICcrpCountdownNotifyClass))]
+    public interface ICcrpCountdownNotify : _ICcrpCountdownNotify
+    {
+    }
+
+    [ComImport()]
+    [Guid("42F1592F-830C-11D2-BBDE-0055003B26DE")]
+    [CoClass(typeof(ICcrpCountdownNotifyExClass))]
+    public interface ICcrpCountdownNotifyEx : _ICcrpCountdownNotifyEx
+    {
+    }
+
+    [ComImport()]
+    [Guid("42F15923-830C-11D2-BBDE-0055003B26DE")]
+    [CoClass(typeof(ICcrpTimerNotifyClass))]
+    public interface ICcrpTimerNotify : _ICcrpTimerNotify
+    {
+    }
+
+    [ComImport()]
+    [Guid("42F15925-830C-11D2-BBDE-0055003B26DE")]
+    [CoClass(typeof(ICcrpTimerNotifyExClass))]
+    public interface ICcrpTimerNotifyEx : _ICcrpTimerNotifyEx
+    {
+    }
+
+    [ComEventInterface(typeof(__ccrpCountdown), typeof(__ccrpCountdown_EventProvider))]
+    [ComVisible(false)]
+    public interface __ccrpCountdown_Event
+    {
+        event __ccrpCountdown_TickEventHandler Tick;
+
+        event __ccrpCountdown_TimerEventHandler Timer;
+    }
+
+    [ComEventInterface(typeof(__ccrpTimer), typeof(__ccrpTimer_EventProvider))]
+    [ComVisible(false)]
+    public interface __ccrpTimer_Event
+    {
+        event __ccrpTimer_TimerEventHandler Timer;
     }
 
     [ComImport()]

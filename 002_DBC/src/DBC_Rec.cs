@@ -5,7 +5,7 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.IO;
-using WinFormsUI.Docking;
+using WeifenLuo.WinFormsUI.Docking;
 using System.Threading;
 
 namespace DBC
@@ -582,8 +582,6 @@ namespace DBC
         /// <param name="e"></param>
         private void button_DBCClear_Click(object sender, EventArgs e)
         {
-            listView1.Items.Clear();
-
             lstSource.Clear();
             // VirtualListSize is set here directly rather than waiting for timer2_Tick.
             listView1.VirtualListSize = lstSource.Count;
