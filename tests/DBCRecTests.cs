@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -119,7 +120,7 @@ public class DBCRecTests
         WithPanel(panel =>
         {
             panel.ProcessRecData(Frame(0x38F00400, 0xF1, 0x7D, 0xFF, 0x40, 0x1F, 0xFF, 0xFF, 0xFF), true, 0);
-            panel.ProcessRecData(Frame(0x38FF1000, 0x12, 0x34, 0xFE, 0xFF, 0, 0, 0, 0), true, 0);
+            panel.ProcessRecData(Frame(0x38FF1000, 0x12, 0x34, 0xFE, 0xFF, 0x00, 0x08, 0, 0), true, 0);
             DBC_Rec.CANMessage engine = Row(panel, "18F00400", 2);
             DBC_Rec.CANMessage prop = Row(panel, "18FF1000", 2);
 
@@ -128,14 +129,17 @@ public class DBCRecTests
                 new[] { Cell(engine.Childrens[1].Time), Cell(engine.Childrens[1].Name), Cell(engine.Childrens[1].ID) });
             Assert.Equal(new[] { "1000rpm", "1F40", "Actual engine speed" },
                 new[] { Cell(engine.Childrens[3].Name), Cell(engine.Childrens[3].PGN), Cell(engine.Childrens[3].Note) });
-            // A Motorola 16-bit value from bytes 0 and 1, and a signed 16-bit value.
+            // A Motorola 16-bit value from bytes 0 and 1, a signed 16-bit value and a signed
+            // 12-bit one whose top bit is set.
             Assert.Equal(new[] { "4660", "1234", "48" }, new[] { Cell(prop.Childrens[1].Name), Cell(prop.Childrens[1].PGN), Cell(prop.Childrens[1].Len) });
             Assert.Equal("-0.2degC", Cell(prop.Childrens[2].Name));
+            Assert.Equal(new[] { "-1024", "800" }, new[] { Cell(prop.Childrens[3].Name), Cell(prop.Childrens[3].PGN) });
 
             panel.ProcessRecData(Frame(0x38F00400, 0xF2, 0x7D, 0xFF, 0x80, 0x3E, 0xFF, 0xFF, 0xFF), true, 0);
             PumpUntil(() => engine.Cnt == "2");
             Assert.Equal("2", engine.Cnt);
             Assert.Equal("2000rpm", Cell(engine.Childrens[3].Name));
+            Assert.Equal(new[] { "2", "Cruise control" }, new[] { Cell(engine.Childrens[1].Name), Cell(engine.Childrens[1].ID) });
             Assert.Equal(2, panel.lstSource.Count);
         });
     }
@@ -145,9 +149,11 @@ public class DBCRecTests
     {
         WithPanel(panel =>
         {
-            panel.ProcessRecData(Frame(0x38FE0000, 1, 2), true, 0);
+            panel.ProcessRecData(Frame(0x39FF0203, 1, 2), true, 0);
             panel.ProcessRecData(Frame(0x123, 1, 2, 3), true, 0);
-            Assert.Equal("-", Row(panel, "18FE0000", 2).Name);
+            // Data page 1 is bit 16 of the PGN.
+            DBC_Rec.CANMessage unknown = Row(panel, "19FF0203", 2);
+            Assert.Equal(new[] { "-", "01FF02" }, new[] { unknown.Name, unknown.PGN });
             // A standard frame whose PGN would be TSC1's is not taken for it in J1939 mode.
             Assert.Equal("-", Row(panel, "00000123", 2).Name);
 
@@ -157,6 +163,46 @@ public class DBCRecTests
             DBC_Rec.CANMessage exact = Row(panel, "0C000003", 4);
             Assert.Equal(new[] { "TSC1", "-", "-" }, new[] { Cell(exact.Name), exact.PGN, exact.Address });
             Assert.Equal("-", Row(panel, "0C000303", 4).Name);
+        });
+    }
+
+    [Fact]
+    public void PauseDropsFramesAndClearEmptiesTheList()
+    {
+        WithPanel(panel =>
+        {
+            CheckBox pause = (CheckBox)panel.Controls.Find("checkBox_Stop", true)[0];
+            pause.Checked = true;
+            panel.ProcessRecData(Frame(0x38F00400, 0xF1), true, 0);
+            Thread.Sleep(100);
+            Application.DoEvents();
+            Assert.Empty(panel.lstSource);
+
+            pause.Checked = false;
+            panel.ProcessRecData(Frame(0x38F00400, 0xF1), true, 0);
+            Row(panel, "18F00400", 1);
+            ((Button)panel.Controls.Find("button_DBCClear", true)[0]).PerformClick();
+            Assert.Empty(panel.lstSource);
+        });
+    }
+
+    [Fact]
+    public void ClickAtTheCaretOpensAndClosesTheSignals()
+    {
+        WithPanel(panel =>
+        {
+            ListView list = (ListView)panel.Controls.Find("listView1", true)[0];
+            MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
+            object[] atCaret = { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) };
+            panel.ProcessRecData(Frame(0x38F00400, 0xF1, 0x7D, 0xFF, 0x40, 0x1F, 0xFF, 0xFF, 0xFF), true, 0);
+            DBC_Rec.CANMessage engine = Row(panel, "18F00400", 1);
+            PumpUntil(() => list.VirtualListSize == 1);
+            list.SelectedIndices.Add(0);
+
+            click.Invoke(list, atCaret);
+            Assert.Equal(new[] { engine }.Concat(engine.Childrens), panel.lstSource);
+            click.Invoke(list, atCaret);
+            Assert.Equal(new[] { engine }, panel.lstSource);
         });
     }
 

@@ -187,8 +187,8 @@ namespace DBC
 
         /// <summary>
         /// The first call builds a header row (Num " 0") plus one row per signal, and later calls
-        /// refresh only value and raw value. These objects are the ones childshow inserts into
-        /// lstSource, so expanded rows update in place.
+        /// refresh value, value description and raw value. These objects are the ones childshow
+        /// inserts into lstSource, so expanded rows update in place.
         /// </summary>
         public void AddChilds(CANMessage tm, IDBCManager.DBCMessage msg)
         {
@@ -265,6 +265,7 @@ namespace DBC
                     IDBCManager.DBCSignal signal = msg.vSignals[i - 1];
                     CANMessage tm2 = tm.Childrens[(int)i];
                     tm2.Name = " " + signal.nValue.ToString("G16") + chs.GetString(signal.unit);
+                    tm2.ID = " " + chs.GetString(signal.strValDesc);
                     tm2.PGN = " " + signal.nRawValue.ToString("X");
                 }
             }
@@ -285,14 +286,14 @@ namespace DBC
             if (result.PF < 240)
             {
                 result.targrt = result.PS;
-                result.PGN = (UInt32)(result.DP * 512 + result.PF * 256);
+                result.PGN = (UInt32)(result.DP * 65536 + result.PF * 256);
                 result.address = result.SA.ToString("X2") + " " + result.PS.ToString("X2");
             }
             else
             {
                 // A PF of 240 or more makes PS part of the PGN and leaves no destination. For
                 // example, 0x18FEF100 gives 254*256 + 0xF1 = 0xFEF1 and address "00 --".
-                result.PGN = (UInt32)(result.DP * 512 + result.PF * 256 + result.PS);
+                result.PGN = (UInt32)(result.DP * 65536 + result.PF * 256 + result.PS);
                 result.address = result.SA.ToString("X2") + " --";
             }
             return result;
@@ -392,7 +393,7 @@ namespace DBC
                             recmsg.vSignals[i].nRawValue = temp;
                             // The sign comes from a cast to a type of the signal's width, so a
                             // 16-bit raw value of 0xFFFE becomes -2 before offset and factor
-                            // apply. Other widths go through Int64 and keep their raw size.
+                            // apply. Other widths extend their top bit (bit nLen - 1) as the sign.
                             if (recmsg.vSignals[i].is_signed > 0)//有符号
                             {
                                 switch (recmsg.vSignals[i].nLen)
@@ -407,7 +408,7 @@ namespace DBC
                                         recmsg.vSignals[i].nValue = recmsg.vSignals[i].nOffset + recmsg.vSignals[i].nFactor * (Int64)(temp);
                                         break;
                                     default:
-                                        recmsg.vSignals[i].nValue = recmsg.vSignals[i].nOffset + recmsg.vSignals[i].nFactor * (Int64)(temp);
+                                        recmsg.vSignals[i].nValue = recmsg.vSignals[i].nOffset + recmsg.vSignals[i].nFactor * ((Int64)(temp << (int)(64 - recmsg.vSignals[i].nLen)) >> (int)(64 - recmsg.vSignals[i].nLen));
                                         break;
                                 }
                             }
