@@ -203,6 +203,19 @@ public class DBCRecTests
             Assert.Equal(new[] { engine }.Concat(engine.Childrens), panel.lstSource);
             click.Invoke(list, atCaret);
             Assert.Equal(new[] { engine }, panel.lstSource);
+
+            // A DBC loaded later with one more EEC1 signal, while the row is open, shows it.
+            string more = Path.Combine(Path.GetTempPath(), "more.dbc");
+            File.WriteAllText(more, File.ReadAllText(Path.Combine(Application.StartupPath, "j1939.dbc")).Replace(" SG_ EngineSpeed", " SG_ EngTemp : 40|8@1+ (1,-40) [-40|210] \"degC\" Body\n SG_ EngineSpeed"));
+            click.Invoke(list, atCaret);
+            panel.Controls.Find("TX_DBC", true)[0].Text = more;
+            ComboBox type = (ComboBox)panel.Controls.Find("comboBox_DBCType", true)[0];
+            type.SelectedIndex = 1;
+            type.SelectedIndex = 0;
+            panel.ProcessRecData(Frame(0x38F00400, 0xF1, 0x7D, 0xFF, 0x40, 0x1F, 0x50, 0xFF, 0xFF), true, 0);
+            PumpUntil(() => engine.Cnt == "2");
+            Assert.Equal(new[] { engine }.Concat(engine.Childrens), panel.lstSource);
+            Assert.Equal(new[] { "EngTemp", "40degC" }, new[] { Cell(engine.Childrens[3].Time), Cell(engine.Childrens[3].Name) });
         });
     }
 

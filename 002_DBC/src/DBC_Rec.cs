@@ -188,10 +188,17 @@ namespace DBC
         /// <summary>
         /// The first call builds a header row (Num " 0") plus one row per signal, and later calls
         /// refresh value, value description and raw value. These objects are the ones childshow
-        /// inserts into lstSource, so expanded rows update in place.
+        /// inserts into lstSource, so expanded rows update in place. A message whose signal count
+        /// changed with a newly loaded DBC gets its rows built again, and an open row shows them.
         /// </summary>
         public void AddChilds(CANMessage tm, IDBCManager.DBCMessage msg)
         {
+            if (tm.Childrens != null && tm.Childrens.Count != (int)msg.nSignalCount + 1)
+            {
+                if (tm.mOpen == 1)
+                    lstSource.RemoveRange(lstSource.IndexOf(tm) + 1, tm.Childrens.Count);
+                tm.Childrens = null;
+            }
             if (tm.Childrens == null)
             {
                 tm.Childrens = new List<CANMessage>();
@@ -254,12 +261,13 @@ namespace DBC
                     tm2.Note = " " + chs.GetString(signal.strComment);
                     tm.Childrens.Add(tm2);
                 }
+                if (tm.mOpen == 1)
+                    lstSource.InsertRange(lstSource.IndexOf(tm) + 1, tm.Childrens);
             }
             else
             {
                 Encoding chs = Encoding.GetEncoding("GB2312");
-                // Index i maps to Childrens[i] because the header sits at 0. nSignalCount must not
-                // exceed the count from the first call.
+                // Index i maps to Childrens[i] because the header sits at 0.
                 for (UInt64 i = 1; i <= msg.nSignalCount; i++)
                 {
                     IDBCManager.DBCSignal signal = msg.vSignals[i - 1];
@@ -321,14 +329,16 @@ namespace DBC
 
         public void AddObjToListForSingleMsg(IDBCManager.can_frame obj, byte nDirection)
         {
+            IntPtr DBCPtr = IntPtr.Zero;
+            IntPtr can_objpit = IntPtr.Zero;
             try
             {
                 // While paused, frames are dropped here, but timer1_Tick still drains the ring and
                 // feeds DBC_OnReceive.
                 if (!mstop)
                 {
-                    IntPtr DBCPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IDBCManager.DBCMessage)));
-                    IntPtr can_objpit = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IDBCManager.CAN_OBJ)));
+                    DBCPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IDBCManager.DBCMessage)));
+                    can_objpit = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IDBCManager.CAN_OBJ)));
 
                     IDBCManager.CAN_OBJ can_obj = new IDBCManager.CAN_OBJ();
                     can_obj.ID = obj.can_id;
@@ -515,14 +525,17 @@ namespace DBC
                         {
                             this.AddChilds(tmpcan, recmsg);
                         }
-                        Marshal.FreeHGlobal(DBCPtr);
-                        Marshal.FreeHGlobal(can_objpit);
                     }
                 }
             }
             catch (ArgumentNullException e)
             {
                 Console.WriteLine("Message: {0}", e.Message);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(DBCPtr);
+                Marshal.FreeHGlobal(can_objpit);
             }
         }
 
@@ -545,15 +558,15 @@ namespace DBC
                 }
 
                 IDBCManager.FileInfo fi = new IDBCManager.FileInfo();
-                // The path bytes go into a 261-byte buffer with zero bytes after the path, so a
-                // longer encoded path does not fit.
+                // The path bytes go into a 261-byte buffer that keeps a zero byte at its end, so a
+                // longer encoded path is cut to 260 bytes and fails to load.
                 fi.strFilePath = new byte[261];
                 fi.type = DBC_Type;
                 fi.merge = 0;
 
                 Encoding chs = Encoding.GetEncoding("gbk");
                 byte[] array = chs.GetBytes(dialog.FileName);
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < array.Length && i < fi.strFilePath.Length - 1; i++)
                 {
                     fi.strFilePath[i] = (byte)array[i];
                 }
@@ -562,9 +575,11 @@ namespace DBC
 
                 if (!IDBCManager.Method.DBC_LoadFile(m_hDBC, dbcptr))
                 {
+                    Marshal.FreeHGlobal(dbcptr);
                     MessageBox.Show("Failed to load file!", "Warming", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return;
                 }
+                Marshal.FreeHGlobal(dbcptr);
                 if (IDBCManager.Method.DBC_GetMessageCount(m_hDBC) == 0)
                 {
                     MessageBox.Show("There is no message in the file!", "Warming", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -645,7 +660,7 @@ namespace DBC
 
                 Encoding chs = Encoding.GetEncoding("GB2312");
                 byte[] array = chs.GetBytes(TX_DBC.Text);
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < array.Length && i < fi.strFilePath.Length - 1; i++)
                 {
                     fi.strFilePath[i] = (byte)array[i];
                 }
@@ -654,9 +669,11 @@ namespace DBC
 
                 if (!IDBCManager.Method.DBC_LoadFile(m_hDBC, dbcptr))
                 {
+                    Marshal.FreeHGlobal(dbcptr);
                     MessageBox.Show("Failed to load file!", "Warming", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return;
                 }
+                Marshal.FreeHGlobal(dbcptr);
                 if (IDBCManager.Method.DBC_GetMessageCount(m_hDBC) == 0)
                 {
                     MessageBox.Show("There is no message in the file!", "Warming", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
