@@ -24,12 +24,13 @@ namespace ccrpTimers6 {
         /// Called by the component through the event connection point; the parameter is the event's
         /// Milliseconds value, passed through unchanged to the delegate.
         /// </summary>
-        public void Timer(int a)        {
+        public void Timer(int Milliseconds)
+        {
             // With no delegate attached the event is dropped silently, so an unsubscribed sink
             // stays harmless while still connected.
-            if ((m_TimerDelegate != null))
+            if (m_TimerDelegate != null)
             {
-                m_TimerDelegate(a);
+                m_TimerDelegate(Milliseconds);
             }
         }
         
@@ -69,10 +70,11 @@ namespace ccrpTimers6 {
         /// Receives each countdown tick with the time remaining; ignored when no Tick handler is
         /// set.
         /// </summary>
-        public void Tick(int a)        {
-            if ((m_TickDelegate != null))
+        public void Tick(int TimeRemaining)
+        {
+            if (m_TickDelegate != null)
             {
-                m_TickDelegate(a);
+                m_TickDelegate(TimeRemaining);
             }
         }
 
@@ -80,8 +82,9 @@ namespace ccrpTimers6 {
         /// Receives the end-of-countdown event, which carries no arguments; ignored when no Timer
         /// handler is set.
         /// </summary>
-        public void Timer()        {
-            if ((m_TimerDelegate != null))
+        public void Timer()
+        {
+            if (m_TimerDelegate != null)
             {
                 m_TimerDelegate();
             }
@@ -178,8 +181,7 @@ namespace ccrpTimers6 {
     /// </summary>
     [ComImport()]
     [Guid("42F15931-830C-11D2-BBDE-0055003B26DE")]
-    [TypeLibType(((TypeLibTypeFlags)(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))
-    )]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     [DefaultMember("Interval")]
     public interface _ccrpCountdown
     {
@@ -190,8 +192,7 @@ namespace ccrpTimers6 {
 
     [ComImport()]
     [Guid("42F15921-830C-11D2-BBDE-0055003B26DE")]
-    [TypeLibType(((TypeLibTypeFlags)(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))
-    )]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface _ccrpStopWatch
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
@@ -209,8 +210,7 @@ namespace ccrpTimers6 {
 
     [ComImport()]
     [Guid("42F15927-830C-11D2-BBDE-0055003B26DE")]
-    [TypeLibType(((TypeLibTypeFlags)(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))
-    )]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     [DefaultMember("Interval")]
     public interface _ccrpTimer
     {
@@ -352,8 +352,7 @@ namespace ccrpTimers6 {
 
     [ComImport()]
     [Guid("42F1592D-830C-11D2-BBDE-0055003B26DE")]
-    [TypeLibType(((TypeLibTypeFlags)(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))
-    )]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface _ICcrpCountdownNotify
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
@@ -371,8 +370,7 @@ namespace ccrpTimers6 {
     /// </summary>
     [ComImport()]
     [Guid("42F1592F-830C-11D2-BBDE-0055003B26DE")]
-    [TypeLibType(((TypeLibTypeFlags)(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))
-    )]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface _ICcrpCountdownNotifyEx
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
@@ -386,8 +384,7 @@ namespace ccrpTimers6 {
 
     [ComImport()]
     [Guid("42F15923-830C-11D2-BBDE-0055003B26DE")]
-    [TypeLibType(((TypeLibTypeFlags)(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))
-    )]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface _ICcrpTimerNotify
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
@@ -397,8 +394,7 @@ namespace ccrpTimers6 {
 
     [ComImport()]
     [Guid("42F15925-830C-11D2-BBDE-0055003B26DE")]
-    [TypeLibType(((TypeLibTypeFlags)(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))
-    )]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface _ICcrpTimerNotifyEx
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
@@ -410,8 +406,7 @@ namespace ccrpTimers6 {
     ///Event interface for ccrpCountdown
     ///</summary>
     [ComImport()]
-    [TypeLibType(((TypeLibTypeFlags)(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))
-    )]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     [Guid("42F15933-830C-11D2-BBDE-0055003B26DE")]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface __ccrpCountdown
@@ -450,8 +445,7 @@ namespace ccrpTimers6 {
     ///</summary>
     [ComImport()]
     [Guid("42F1592A-830C-11D2-BBDE-0055003B26DE")]
-    [TypeLibType(((TypeLibTypeFlags)(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))
-    )]
+    [TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface __ccrpTimer
     {
