@@ -142,14 +142,14 @@ namespace DBC
             // No channel is selected yet, so SelectedIndex is -1 and owner becomes 0xFFFFFFFF.
             m_ctx.owner = (UInt32)(comboBox_ch.SelectedIndex);
             // This block goes to DBC_SetSender and is never freed in this class.
-            IntPtr c = Marshal.AllocHGlobal(Marshal.SizeOf(m_ctx));
-            Marshal.StructureToPtr(m_ctx, c, false);
+            IntPtr ctxptr = Marshal.AllocHGlobal(Marshal.SizeOf(m_ctx));
+            Marshal.StructureToPtr(m_ctx, ctxptr, false);
 
             //注册DBC回调函数
             IDBCManager.Method.onSend = new IDBCManager.Method.OnSend(OnSendFunc);
             // onSend keeps the delegate in a field so it stays reachable while native code can
             // call it.
-            IDBCManager.Method.DBC_SetSender(m_hDBC, IDBCManager.Method.onSend, c);
+            IDBCManager.Method.DBC_SetSender(m_hDBC, IDBCManager.Method.onSend, ctxptr);
             // This must run on the UI thread after InitializeComponent, where Current is the
             // Windows Forms context. Frames posted to it are shown on the UI thread.
             mainThreadSynContext = SynchronizationContext.Current;
@@ -330,7 +330,7 @@ namespace DBC
         public void AddObjToListForSingleMsg(IDBCManager.can_frame obj, byte nDirection)
         {
             IntPtr DBCPtr = IntPtr.Zero;
-            IntPtr can_objpit = IntPtr.Zero;
+            IntPtr can_objptr = IntPtr.Zero;
             try
             {
                 // While paused, frames are dropped here, but timer1_Tick still drains the ring and
@@ -338,7 +338,7 @@ namespace DBC
                 if (!mstop)
                 {
                     DBCPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IDBCManager.DBCMessage)));
-                    can_objpit = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IDBCManager.CAN_OBJ)));
+                    can_objptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IDBCManager.CAN_OBJ)));
 
                     IDBCManager.CAN_OBJ can_obj = new IDBCManager.CAN_OBJ();
                     can_obj.ID = obj.can_id;
@@ -368,12 +368,12 @@ namespace DBC
                         else
                             sType = "标准数据帧";
                     }
-                    Marshal.StructureToPtr(can_obj, can_objpit, true);
+                    Marshal.StructureToPtr(can_obj, can_objptr, true);
                     bool DBCExists = false;
                     //dbc分析计算
                     IDBCManager.DBCMessage recmsg = (IDBCManager.DBCMessage)Marshal.PtrToStructure(DBCPtr, typeof(IDBCManager.DBCMessage));
 
-                    if (IDBCManager.Method.DBC_Analyse(m_hDBC, can_objpit, DBCPtr))//测DBC分析函数
+                    if (IDBCManager.Method.DBC_Analyse(m_hDBC, can_objptr, DBCPtr))//测DBC分析函数
                     {
                         DBCExists = true;
                         recmsg = (IDBCManager.DBCMessage)Marshal.PtrToStructure(DBCPtr, typeof(IDBCManager.DBCMessage));
@@ -428,8 +428,7 @@ namespace DBC
                             }
                         }
                     }
-                    IDBCManager.J1939 j1939 = new IDBCManager.J1939();//拆分J1939
-                    j1939 = GetJ1939(can_obj.ID);
+                    IDBCManager.J1939 j1939 = GetJ1939(can_obj.ID);//拆分J1939
                     CANMessage tmpcan = new CANMessage();
                     if (this.lstSource.Count > 0)
                     {
@@ -535,7 +534,7 @@ namespace DBC
             finally
             {
                 Marshal.FreeHGlobal(DBCPtr);
-                Marshal.FreeHGlobal(can_objpit);
+                Marshal.FreeHGlobal(can_objptr);
             }
         }
 
@@ -568,7 +567,7 @@ namespace DBC
                 byte[] array = chs.GetBytes(dialog.FileName);
                 for (int i = 0; i < array.Length && i < fi.strFilePath.Length - 1; i++)
                 {
-                    fi.strFilePath[i] = (byte)array[i];
+                    fi.strFilePath[i] = array[i];
                 }
                 IntPtr dbcptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IDBCManager.FileInfo)));
                 Marshal.StructureToPtr(fi, dbcptr, true);
@@ -625,7 +624,7 @@ namespace DBC
         {
             IDBCManager.DBCMessage tmpMsg = new IDBCManager.DBCMessage();
 
-            UInt32 rdata = IDBCManager.Method.DBC_GetMessageCount(m_hDBC);
+            UInt32 msgCount = IDBCManager.Method.DBC_GetMessageCount(m_hDBC);
 
             IntPtr tmpmsgptr = Marshal.AllocHGlobal(Marshal.SizeOf(tmpMsg));
             if (IDBCManager.Method.DBC_GetFirstMessage(m_hDBC, tmpmsgptr))
@@ -662,7 +661,7 @@ namespace DBC
                 byte[] array = chs.GetBytes(TX_DBC.Text);
                 for (int i = 0; i < array.Length && i < fi.strFilePath.Length - 1; i++)
                 {
-                    fi.strFilePath[i] = (byte)array[i];
+                    fi.strFilePath[i] = array[i];
                 }
                 IntPtr dbcptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IDBCManager.FileInfo)));
                 Marshal.StructureToPtr(fi, dbcptr, true);
@@ -687,7 +686,7 @@ namespace DBC
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Form1_Load(object sender, EventArgs e)
+        private void DBC_Rec_Load(object sender, EventArgs e)
         {
             // mInit clears and refills comboBox_ch, so it must run before SelectedIndex is set
             // below.
@@ -705,7 +704,7 @@ namespace DBC
             comboBox_DBCType.SelectedIndex = 0;
             this.Size = new System.Drawing.Size(944, 497);
             // enChannel must be 0 or 1, matching the two channel entries.
-            comboBox_ch.SelectedIndex = (int)(this.enChannel);
+            comboBox_ch.SelectedIndex = this.enChannel;
         }
 
         /// <summary>
